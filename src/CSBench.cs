@@ -35,9 +35,9 @@ namespace CapybaraServicePrototype
             if (manager == null || player == null) return;
             if (seatedWitness != null)
             {
-                seatedWitness.StandUp();
                 // Standing up sends the witness back to following rather than leaving it idle.
                 seatedWitness.isFollowing = true;
+                seatedWitness.StandUp();
                 manager.MarkDirty();
                 return;
             }

@@ -54,7 +54,7 @@ namespace CapybaraServicePrototype
 
             // During setup the bridge only previews and never becomes walkable, whatever state it
             // held before.
-            if (manager.ritualState == CSRitualState.SetupLocked || manager.ritualState == CSRitualState.Ready)
+            if (manager.ritualState == CSRitualState.Preparation || manager.ritualState == CSRitualState.Ready)
             {
                 state = ready ? CSBridgeState.Preview : CSBridgeState.Hidden;
                 UpdateVisual();

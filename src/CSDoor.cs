@@ -24,6 +24,7 @@ namespace CapybaraServicePrototype
 
         private readonly HashSet<CSOathType> fulfilledOaths = new HashSet<CSOathType>();
         private Coroutine flashRoutine;
+        private Vector3 flashBaseScale;
 
         /// <summary>
         /// Restarts the pulse instead of stacking a second one. Skipped on an inactive object
@@ -33,15 +34,16 @@ namespace CapybaraServicePrototype
         {
             if (!gameObject.activeInHierarchy) return;
             if (flashRoutine != null) StopCoroutine(flashRoutine);
+            else flashBaseScale = (visualRoot != null ? visualRoot : transform).localScale;
             flashRoutine = StartCoroutine(DoorFlashRoutine(seconds));
         }
 
         System.Collections.IEnumerator DoorFlashRoutine(float seconds)
         {
             Transform target = visualRoot != null ? visualRoot : transform;
-            // Scale is captured at start; stopping a flash midway via StopCoroutine leaves the
-            // pulsed scale as the new base.
-            Vector3 baseScale = target.localScale;
+            // The base scale is taken when no flash runs, so a restarted flash keeps the scale the
+            // door had before the first one.
+            Vector3 baseScale = flashBaseScale;
             float t = 0f;
             while (t < seconds)
             {

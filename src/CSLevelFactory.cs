@@ -171,7 +171,7 @@ namespace CapybaraServicePrototype
             // B2 faces B1 and not the statue, which builds a chain: B2 looks at B1, and B1 looks
             // at the statue past the Faith_Wall.
             CreateBench(m, p, "B2", CSOathType.None, new Vector3(-4.2f, 0f, 0.7f), b1.transform.position);
-            CreateBlocker(p, new Vector3(1.8f, 0f, 1.6f), new Vector3(0.7f, 2.6f, 4.8f), "Faith_Wall");
+            CreateBlocker(p, new Vector3(1.8f, 0f, 0.9f), new Vector3(0.7f, 2.6f, 4.8f), "Faith_Wall");
 
             // Two faith are needed here, which is why two benches are placed.
             CreateDoor(m, p, "D1", new Vector3(8.5f, 0f, 3f), new List<CSOathType>(), 2);

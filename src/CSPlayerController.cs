@@ -42,12 +42,12 @@ namespace CapybaraServicePrototype
 
             UpdateAnimator(Move());
             Vector3 probe = GetProbePoint();
-            SetFocus(FindFocus(probe));
+            SetFocus(FindNearest(manager.interactables, probe, true));
 
             if (CSInput.InteractPressed && focus != null) focus.Interact(this);
             if (CSInput.RotatePressed)
             {
-                CSBench bench = FindNearestBench(probe);
+                CSBench bench = FindNearest(manager.benches, probe, false);
                 if (bench != null) bench.RotateBench();
             }
         }
@@ -106,37 +106,23 @@ namespace CapybaraServicePrototype
             return body.position + body.forward * 0.8f;
         }
 
-        CSInteractable FindFocus(Vector3 probe)
+        /// <summary>
+        /// The candidate nearest the probe point within interactRadius; with availableOnly, only
+        /// those that are available to this player.
+        /// </summary>
+        T FindNearest<T>(List<T> candidates, Vector3 probe, bool availableOnly) where T : CSInteractable
         {
-            CSInteractable best = null;
+            T best = null;
             float bestDistance = manager.config.interactRadius;
-            for (int i = 0; i < manager.interactables.Count; i++)
+            for (int i = 0; i < candidates.Count; i++)
             {
-                CSInteractable candidate = manager.interactables[i];
-                if (candidate == null || !candidate.IsAvailable(this)) continue;
+                T candidate = candidates[i];
+                if (candidate == null || (availableOnly && !candidate.IsAvailable(this))) continue;
                 float d = Vector3.Distance(candidate.transform.position, probe);
                 if (d <= bestDistance)
                 {
                     bestDistance = d;
                     best = candidate;
-                }
-            }
-            return best;
-        }
-
-        CSBench FindNearestBench(Vector3 probe)
-        {
-            CSBench best = null;
-            float bestDistance = manager.config.interactRadius;
-            for (int i = 0; i < manager.benches.Count; i++)
-            {
-                CSBench bench = manager.benches[i];
-                if (bench == null) continue;
-                float d = Vector3.Distance(bench.transform.position, probe);
-                if (d <= bestDistance)
-                {
-                    bestDistance = d;
-                    best = bench;
                 }
             }
             return best;

@@ -31,6 +31,8 @@ namespace CapybaraServicePrototype.Tests
         protected static void Frames(int count)
         {
             for (int i = 0; i < count; i++) StandIn.RunFrame(1f / 60f);
+            // The stand-in logs a script's exception and goes on, as Unity does; here it fails.
+            Assert.DoesNotContain(Debug.messages, m => m.StartsWith("Exception"));
         }
 
         protected static void Seconds(float seconds)

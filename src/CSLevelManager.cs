@@ -172,7 +172,11 @@ namespace CapybaraServicePrototype
                 {
                     if (doors[i] != null && !doors[i].HasAllOathsFulfilledOrReady()) ready = false;
                 }
-                if (ready && ritualState == CSRitualState.Preparation) audioBank.Play(CSSfxId.OathReady);
+                if (ready && ritualState == CSRitualState.Preparation)
+                {
+                    audioBank.Play(CSSfxId.OathReady);
+                    lastError = "";
+                }
                 ritualState = ready ? CSRitualState.Ready : CSRitualState.Preparation;
             }
         }

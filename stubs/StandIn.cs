@@ -27,6 +27,8 @@ namespace UnityEngine
                 mb.started = true;
                 Messages.Send(mb, "Start");
             }
+            // Unity's physics step and trigger messages come before Update, after last frame's destroys.
+            Triggers();
             Send("Update");
             foreach (Coroutine c in coroutines.ToArray())
             {
@@ -35,7 +37,6 @@ namespace UnityEngine
             }
             coroutines.RemoveAll(c => c.done);
             Send("LateUpdate");
-            Triggers();
             GUI.labels.Clear();
             Send("OnGUI");
             while (pending.Count > 0)

@@ -88,6 +88,9 @@ namespace CapybaraServicePrototype.Tests
             Assert.Equal(CSRitualState.Error, manager.ritualState);
             Seconds(1.2f);
             Assert.Equal(CSRitualState.Preparation, manager.ritualState);
+            Seat("W1", "B1");
+            Assert.Equal(CSRitualState.Ready, manager.ritualState);
+            Assert.DoesNotContain("Служба не готова", Hud);
 
             Load(4);
             Seat("W1", "B_water");
@@ -166,6 +169,13 @@ namespace CapybaraServicePrototype.Tests
             Tap(Key.Backspace);
             Assert.True(before == null);
             Assert.Equal("CS_Level_01", manager.levelRoot.name);
+
+            // The old player stands where level 7 has water; it is gone before the new level's contacts.
+            Load(6);
+            Player.transform.position = new Vector3(3f, 0.03f, 0.4f);
+            Tap(Key.F2);
+            Assert.Equal(7, manager.currentLevel);
+            Assert.DoesNotContain("Вода", Hud);
 
             Tap(Key.Escape);
             Assert.True(Application.quitRequested);

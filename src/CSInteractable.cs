@@ -41,6 +41,14 @@ namespace CapybaraServicePrototype
             flashRoutine = null;
         }
 
+        void OnDisable()
+        {
+            // Deactivation stops the flash before it takes the tint off, so the tint goes here.
+            if (flashRoutine == null) return;
+            flashRoutine = null;
+            SetHighlighted(false);
+        }
+
         public virtual void SetHighlighted(bool value)
         {
             // Colors are captured on first use, before any tint, so the unhighlighted color can be
@@ -62,8 +70,9 @@ namespace CapybaraServicePrototype
         {
             if (cached) return;
             cached = true;
-            // An unset array falls back to all child renderers; an empty array stays empty.
-            if (highlightRenderers == null) highlightRenderers = GetComponentsInChildren<Renderer>();
+            // An unset or empty array (a scene's serialized array is empty, not null) falls back
+            // to all child renderers.
+            if (highlightRenderers == null || highlightRenderers.Length == 0) highlightRenderers = GetComponentsInChildren<Renderer>();
             originalColors = new Color[highlightRenderers.Length];
             for (int i = 0; i < highlightRenderers.Length; i++)
                 originalColors[i] = highlightRenderers[i] != null && highlightRenderers[i].material != null ? highlightRenderers[i].material.color : Color.white;

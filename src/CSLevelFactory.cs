@@ -221,7 +221,7 @@ namespace CapybaraServicePrototype
             CreateBlocker(p, new Vector3(3f, 0f, -1.5f), new Vector3(0.6f, 2.5f, 5.6f), "Chapel_Wall_Right");
 
             // Decoy path.
-            CreateBench(m, p, "B4_decoy", CSOathType.None, new Vector3(1.6f, 0f, -4f), new Vector3(7.6f, 0f, -4f));
+            CreateBench(m, p, "B4_decoy", CSOathType.None, new Vector3(1.6f, 0f, -4f), p.TransformPoint(new Vector3(7.6f, 0f, -4f)));
             // B4_decoy looks straight at the door and not at the statue or any bench. B4_far, with
             // the Leaf oath, joins the chain by facing B3.
             CreateBench(m, p, "B4_far", CSOathType.Leaf, new Vector3(-3.2f, 0f, -4f), b3.transform.position);
@@ -472,8 +472,8 @@ namespace CapybaraServicePrototype
 
                 w.animator = visual != null ? visual.GetComponentInChildren<Animator>(true) : null;
                 w.CacheAnimator();
-                // b is null when the prefab could not be made. The highlight list then becomes
-                // empty.
+                // b is null when the prefab could not be made. The highlight list is then left
+                // empty, and the highlight falls back to all the witness's renderers.
                 b = visual;
             }
             else
@@ -587,15 +587,14 @@ namespace CapybaraServicePrototype
             root.transform.SetParent(p, false);
             root.transform.localPosition = pos;
 
-            Vector3 dir = lookAt - pos;
+            Vector3 dir = lookAt - root.transform.position;
             // The height difference is dropped so the bench only turns around the vertical axis.
             dir.y = 0f;
             // When the look target is about 0.1 or closer, the direction is too short to normalize
             // reliably, so the bench faces +z.
             if (dir.sqrMagnitude < 0.01f) dir = Vector3.forward;
-            // A world rotation is set here, so the look direction is treated as a world vector
-            // even though the position is local. The two agree only while the parent is not
-            // rotated.
+            // The look target is a world point, so the direction runs from the bench's world
+            // position and is set as a world rotation.
             root.transform.rotation = Quaternion.LookRotation(dir.normalized, Vector3.up);
 
             CSBench b = root.AddComponent<CSBench>();
@@ -669,10 +668,11 @@ namespace CapybaraServicePrototype
 
             if (northSouthGate)
             {
-                // Side walls 6.3 wide centred 4.45 out reach from 1.3 to 7.6 from the door. With
-                // the door 2.2 wide, this closes the gap on each side.
-                CreatePrimitive(root.transform, PrimitiveType.Cube, "GateSideWall_Left", Vector3.up * 1.05f + Vector3.left * 4.45f, new Vector3(6.3f, 2.1f, 0.9f), mats.Get("gate_wall", new Color(0.30f, 0.27f, 0.23f, 1f)));
-                CreatePrimitive(root.transform, PrimitiveType.Cube, "GateSideWall_Right", Vector3.up * 1.05f + Vector3.right * 4.45f, new Vector3(6.3f, 2.1f, 0.9f), mats.Get("gate_wall", new Color(0.30f, 0.27f, 0.23f, 1f)));
+                // Side walls 10.7 wide centred 6.65 out reach from 1.3 to 12 from the door, the
+                // room's side walls for a gate at x 0. With the door 2.2 wide, this closes the gap
+                // on each side.
+                CreatePrimitive(root.transform, PrimitiveType.Cube, "GateSideWall_Left", Vector3.up * 1.05f + Vector3.left * 6.65f, new Vector3(10.7f, 2.1f, 0.9f), mats.Get("gate_wall", new Color(0.30f, 0.27f, 0.23f, 1f)));
+                CreatePrimitive(root.transform, PrimitiveType.Cube, "GateSideWall_Right", Vector3.up * 1.05f + Vector3.right * 6.65f, new Vector3(10.7f, 2.1f, 0.9f), mats.Get("gate_wall", new Color(0.30f, 0.27f, 0.23f, 1f)));
             }
             else
             {

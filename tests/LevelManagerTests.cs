@@ -37,6 +37,12 @@ namespace CapybaraServicePrototype.Tests
             Assert.Equal(CSFaithState.None, w.faithState);
             Assert.False(w.visionLine.enabled);
             Assert.Equal(CSRitualState.Preparation, manager.ritualState);
+
+            // A level built under a manager away from the origin still turns its bench to the statue.
+            manager.transform.position = new Vector3(0f, 0f, 40f);
+            Load(1);
+            Seat("W1", "B1");
+            Assert.Equal(CSFaithState.Preview, Witness("W1").faithState);
         }
 
         [Fact]
@@ -185,6 +191,8 @@ namespace CapybaraServicePrototype.Tests
         public void TheBridgeFollowsItsBenchAndTheWaterSendsBack()
         {
             Load(7);
+            // The gate's side walls reach the room's walls, so the exit is not reached around the gate.
+            Assert.Contains(manager.levelRoot.GetComponentsInChildren<Collider>(), c => c.bounds.Contains(new Vector3(11f, 1f, 6.5f)));
             CSBridge bridge = manager.bridges[0];
             Vector3 onWater = new Vector3(3f, 0.03f, 0.4f);
             Player.transform.position = onWater;

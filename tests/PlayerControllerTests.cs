@@ -33,8 +33,13 @@ namespace CapybaraServicePrototype.Tests
         public void ECallsAWitnessSeatsItAndTakesItBack()
         {
             CSWitness w = Witness("W1");
+            // A highlight list left empty, as a scene's serialized one is, tints the witness's renderers.
+            w.highlightRenderers = new Renderer[0];
+            Renderer body = w.bodyRoot.GetComponentInChildren<Renderer>();
+            Color plain = body.material.color;
             Hold(20, Key.W, Key.D);
             Assert.Contains("E: позвать свидетеля", Hud);
+            Assert.NotEqual(plain, body.material.color);
             Tap(Key.E);
             Assert.True(w.isFollowing);
             Frames(60);
